@@ -3,6 +3,7 @@ namespace Subassembly
     using System;
     using System.CodeDom.Compiler;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
   
@@ -173,7 +174,7 @@ namespace Subassembly
                 if (compileResults.Errors.HasErrors)
                 {
                     //Raising exception
-                    throw new ApplicationException("Failed to compile assembly from source!" + compileResults.Errors.ToString());
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, compileResults.Errors.Cast<CompilerError>()));
                 }
             }
         }
