@@ -51,11 +51,10 @@ namespace Subassembly.Tests
         [Fact]
         public void FourCallsReachTheCompiledSubassemblyInOrder()
         {
-            string[] lines = RunHost("GetInputParameters GetLogicalNames GetOutputParameters Draw")
-                .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-
-            Assert.Equal(4, lines.Length);
             string[] calls = { "GetInputParameters", "GetLogicalNames", "GetOutputParameters", "Draw" };
+            string[] lines = RunHost(string.Join(" ", calls)).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+            Assert.Equal(calls.Length, lines.Length);
             for (int i = 0; i < calls.Length; i++)
             {
                 Assert.StartsWith(calls[i] + ":", lines[i]);
