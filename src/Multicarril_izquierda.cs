@@ -70,8 +70,7 @@ namespace Subassembly
                 }
                 else
                 {
-                    //Template proxy DLL file is missing, do nothing here.
-                    return;
+                    //Template proxy DLL file is missing, keep the existing DLL.
                 }
 
             }
@@ -117,8 +116,7 @@ namespace Subassembly
         /// <param name="dllFile">File name of the compiled subassembly proxy DLL file.</param>
         private static void InitializeMethods(string dllFile)
         {
-            // Any failure while loading is swallowed. Fields assigned before the failing step keep
-            // their values, and the rest stay null.
+            // Any failure while loading throws out of the static constructor with its cause.
             try
             {
                 //Load the proxy DLL into the current AppDomain.
@@ -143,9 +141,9 @@ namespace Subassembly
                 _subassemblyProxy = Activator.CreateInstance(SAType);
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
-                //Do Nothing
+                throw new ApplicationException("Failed to load subassembly proxy from " + dllFile + "!", ex);
             }
 
         }
