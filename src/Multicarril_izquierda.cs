@@ -87,14 +87,9 @@ namespace Subassembly
                 ProxySourceCodes = ProxySourceCodes.Replace("%Version_Proxy%", "13.5.131.0");
          
                 //Create subassembly proxy compiler parameters.
-                string SystemWindowsFormsDLL = "System.Windows.Forms.dll";
-                string CSharpCodeProviderDLL = "Microsoft.CSharp.dll";
-                string SystemDLL = "System.dll";
-               
                 // Only these three assemblies are referenced, so template code that needs any
                 // other assembly fails to compile.
-                string[] CompilerReferences = new string[] {SystemWindowsFormsDLL, CSharpCodeProviderDLL, SystemDLL
-                                                           };
+                string[] CompilerReferences = new string[] {"System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll"};
              
                 //Delete the stale DLL file which is generated previously.
                 if (File.Exists(GeneratedDLLFile))
